@@ -11,7 +11,7 @@ namespace 增值税电子普通发票软件
         /// <summary>
         /// INI文件路径
         /// </summary>
-        public string path;
+        private string path;
 
         /// <summary>
         /// 构造函数
